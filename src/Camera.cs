@@ -41,7 +41,7 @@ namespace Moss
             // slowly.
             this.pureCenter = Dot.Lerp(this.center, this.goalCenter, 0.99f);
             // Shake keeps 80% each tick, so it fades out.
-            this.quake = Dot.Lerp(Dot.Empty, this.quake, 0.8f);
+            this.quake = Dot.Lerp(this.quake, Dot.Empty, 0.8f);
 
             this.center = this.pureCenter;
             this.center.Add(this.quake);

@@ -62,7 +62,10 @@ namespace Moss
             // The transform is saved and restored so the moss's local frame does not leak into
             // later drawing.
             var oldMatrix = g.Transform;
-            g.MultiplyTransform(owner.Matrix);
+            // Set as a whole rather than by MultiplyTransform, which libgdiplus loses under a clip.
+            var matrix = owner.Matrix.Clone();
+            matrix.Multiply(oldMatrix, MatrixOrder.Append);
+            g.Transform = matrix;
 
             g.FillEllipse(Brushes.White, eyeBallRectangleL);
             g.FillEllipse(Brushes.White, eyeBallRectangleR);
