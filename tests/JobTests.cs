@@ -10,7 +10,7 @@ namespace Moss.Tests
     /// </summary>
     public class JobTests
     {
-        internal static void Tick(World world, int ticks)
+        private static void Tick(World world, int ticks)
         {
             for (var i = 0; i < ticks; i++)
             {
@@ -18,7 +18,7 @@ namespace Moss.Tests
             }
         }
 
-        internal static void Press(World world, Buttons keys, int ticks)
+        private static void Press(World world, Buttons keys, int ticks)
         {
             world.Input.Input |= keys;
             Tick(world, ticks);
@@ -26,7 +26,7 @@ namespace Moss.Tests
             world.Tick();
         }
 
-        internal static World Landed()
+        private static World Landed()
         {
             var world = new World();
             Tick(world, 1500);
@@ -43,8 +43,8 @@ namespace Moss.Tests
                 g.SetClip(new Rectangle(0, 0, 640, 480));
                 world.Draw(g);
                 var pixels = Enumerable.Range(0, 640 * 480).Select(i => bitmap.GetPixel(i % 640, i / 640)).ToList();
-                Assert.Contains(Color.LightGreen.ToArgb(), pixels.Select(c => c.ToArgb()));
-                Assert.Contains(Color.Pink.ToArgb(), pixels.Select(c => c.ToArgb()));
+                Assert.Contains(pixels, c => c.ToArgb() == Color.LightGreen.ToArgb());
+                Assert.Contains(pixels, c => c.ToArgb() == Color.Pink.ToArgb());
                 Assert.Contains(pixels, c => c.R + c.G + c.B < 60);
             }
         }
