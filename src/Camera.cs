@@ -50,7 +50,7 @@ namespace Moss
 			        
             // Order matters: shift to the center, then zoom and rotate about the screen middle
             // (320,240).
-            this.Matrix = new System.Drawing.Drawing2D.Matrix();
+            this.Matrix.Reset();
             
             this.Matrix.Translate(320, 240);
             this.Matrix.Rotate(this.Rotation);

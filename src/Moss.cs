@@ -404,6 +404,7 @@ namespace Moss
             if (d.SquareLength <= 0) return;
             d.Normalize();
             // Rotation maps local +Y toward the center, with the origin at the first particle.
+            matrix.Dispose();
             matrix = new Matrix(d.Y, -d.X, d.X, d.Y, p.X, p.Y);
         }
 

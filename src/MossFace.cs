@@ -66,6 +66,7 @@ namespace Moss
             var matrix = owner.Matrix.Clone();
             matrix.Multiply(oldMatrix, MatrixOrder.Append);
             g.Transform = matrix;
+            matrix.Dispose();
 
             g.FillEllipse(Brushes.White, eyeBallRectangleL);
             g.FillEllipse(Brushes.White, eyeBallRectangleR);
@@ -82,6 +83,7 @@ namespace Moss
             }
 
             g.Transform = oldMatrix;
+            oldMatrix.Dispose();
         }
 
 

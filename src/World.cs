@@ -284,7 +284,7 @@ namespace Moss
 
 			g.DrawString(this.mosses.Amount.ToString(), this.font2, Brushes.White, new PointF(200, 10));
 
-			g.DrawString("NorsaRen Ver. 2005-12-20 © 2005 RALRORIO", this.font, Brushes.LightGray, new PointF(10, g.Clip.GetBounds(g).Height - 20));
+			g.DrawString("NorsaRen Ver. 2005-12-20 © 2005 RALRORIO", this.font, Brushes.LightGray, new PointF(10, g.ClipBounds.Height - 20));
 		}
 	}
 }
