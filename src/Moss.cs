@@ -154,25 +154,25 @@ namespace Moss
             // The field is set directly, bypassing the setter, because no springs exist yet.
             moss.amount = m1.Amount + m2.Amount;
 
-            var j = System.Array.IndexOf(m1.particles, l.r);
-            var y = System.Array.IndexOf(m2.particles, r.r);
+            var start1 = System.Array.IndexOf(m1.particles, l.r);
+            var start2 = System.Array.IndexOf(m2.particles, r.r);
 
             moss.particles = new Particle[m1.particles.Length + m2.particles.Length];
             moss.points = new PointF[moss.particles.Length];
 
             var idx = 0;
             {
-                var c1 = m1.particles.Length;
-                for (int i1 = 0; i1 < c1; i1++)
+                var count = m1.particles.Length;
+                for (int i = 0; i < count; i++)
                 {
-                    moss.particles[idx++] = m1.particles[(i1 + j) % c1];
+                    moss.particles[idx++] = m1.particles[(i + start1) % count];
                 }
             }
             {
-                var c1 = m2.particles.Length;
-                for (int i1 = 0; i1 < c1; i1++)
+                var count = m2.particles.Length;
+                for (int i = 0; i < count; i++)
                 {
-                    moss.particles[idx++] = m2.particles[(i1 + y) % c1];
+                    moss.particles[idx++] = m2.particles[(i + start2) % count];
                 }
             }
 

@@ -11,9 +11,9 @@ namespace Moss
 		/// </summary>
 		public static bool Intersect(Sphere l, Sphere r)
 		{
-			float center = l.Radius + r.Radius;
+			float radiusSum = l.Radius + r.Radius;
 			return Dot.SquareDistance(l.Center, r.Center) <=
-				center * center;
+				radiusSum * radiusSum;
 		}
 	}
 }

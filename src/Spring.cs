@@ -34,8 +34,8 @@ namespace Moss
 				return;
 			}
 
-			float dcy = len - DefaultLength;
-			v.Scale((dcy * sustain) / len);
+			float stretch = len - DefaultLength;
+			v.Scale((stretch * sustain) / len);
 			l.Accelaration.Add(v);
 			r.Accelaration.Subtract(v);
 		}

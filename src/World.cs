@@ -29,7 +29,7 @@ namespace Moss
 		bool fusioning;
 
 		System.Drawing.Font font = new Font("Arial", 10, GraphicsUnit.Pixel);
-		System.Drawing.Font font2 = new Font("Impact", 24, GraphicsUnit.Pixel);
+		System.Drawing.Font amountFont = new Font("Impact", 24, GraphicsUnit.Pixel);
 
 		public World()
 		{
@@ -215,7 +215,7 @@ namespace Moss
 
 			if (this.fusioning)
 			{
-				List<Moss> txt = new List<Moss>();
+				List<Moss> fused = new List<Moss>();
 				// Each moss fuses at most once per pass. Mark keeps a moss already used from
 				// pairing again.
 				foreach (Pair<Spring> pair in Bodies.ApproachedSprings(mosses.EdgeSprings))
@@ -223,7 +223,7 @@ namespace Moss
 					if (!pair.l.Owner.Mark && !pair.r.Owner.Mark)
 					{
 						Moss f = Moss.Fuse(this, pair.l, pair.r);
-						txt.Add(f);
+						fused.Add(f);
 						pair.l.Owner.Mark = true;
 						pair.r.Owner.Mark = true;
 					}
@@ -237,7 +237,7 @@ namespace Moss
 					}
 				}
 
-				this.mosses.AddRange(txt);
+				this.mosses.AddRange(fused);
 
 				this.fusioning = false;
 			}
@@ -282,7 +282,7 @@ namespace Moss
             g.DrawString("[Z] : Decrement", this.font, Brushes.White, new PointF(10, 50));
             g.DrawString("[X] : Increment", this.font, Brushes.White, new PointF(10, 60));
 
-			g.DrawString(this.mosses.Amount.ToString(), this.font2, Brushes.White, new PointF(200, 10));
+			g.DrawString(this.mosses.Amount.ToString(), this.amountFont, Brushes.White, new PointF(200, 10));
 
 			g.DrawString("NorsaRen Ver. 2005-12-20 © 2005 RALRORIO", this.font, Brushes.LightGray, new PointF(10, g.ClipBounds.Height - 20));
 		}
