@@ -55,15 +55,13 @@ namespace Moss
             get
             {
                 Dot m = Dot.Empty;
-                int c;
-                for (c = 0; c < particles.Length; c++)
+                for (int c = 0; c < particles.Length; c++)
                 {
                     m.X += particles[c].Velocity.X;
                     m.Y += particles[c].Velocity.Y;
                 }
                 // Averaged over all ring particles; a moss with no particles would divide by zero.
-                float k = 1 / (float)particles.Length;
-                m.Scale(k);
+                m.Scale(1 / (float)particles.Length);
                 return m;
             }
             set
@@ -82,13 +80,10 @@ namespace Moss
             get
             {
                 Dot center = new Dot();
+                for (int i = 0; i < particles.Length; i += 1)
                 {
-                    int i;
-                    for (i = 0; i < particles.Length; i += 1)
-                    {
-                        center.X += particles[i].Point.X;
-                        center.Y += particles[i].Point.Y;
-                    }
+                    center.X += particles[i].Point.X;
+                    center.Y += particles[i].Point.Y;
                 }
                 float rate = 1 / (float)particles.Length;
                 center.X *= rate;
@@ -147,15 +142,15 @@ namespace Moss
             var moss = new Moss();
             moss.world = world;
 
-            moss.r = new System.Random();
+            moss.r = new Random();
 
             var m1 = l.Owner;
             var m2 = r.Owner;
             // The field is set directly, bypassing the setter, because no springs exist yet.
             moss.amount = m1.Amount + m2.Amount;
 
-            var start1 = System.Array.IndexOf(m1.particles, l.r);
-            var start2 = System.Array.IndexOf(m2.particles, r.r);
+            var start1 = Array.IndexOf(m1.particles, l.r);
+            var start2 = Array.IndexOf(m2.particles, r.r);
 
             moss.particles = new Particle[m1.particles.Length + m2.particles.Length];
             moss.points = new PointF[moss.particles.Length];
@@ -294,7 +289,7 @@ namespace Moss
         {
             this.world = moss.world;
 
-            r = new System.Random();
+            r = new Random();
 
             // Center and velocity are copied only after the new particles exist, since both
             // setters work through the particles.
@@ -313,7 +308,7 @@ namespace Moss
             this.world = world;
             this.amount = amount;
 
-            r = new System.Random();
+            r = new Random();
 
             MakeDefaultParticles(8);
 
@@ -342,43 +337,29 @@ namespace Moss
                 particles[i].Landing = false;
             }
 
+            // All springs apply their forces before any particle moves, so every spring sees
+            // positions from the same step.
+            for (int i = 0; i < edges.Length; i += 1)
             {
-                int i;
-                // All springs apply their forces before any particle moves, so every spring sees
-                // positions from the same step.
-                for (i = 0; i < edges.Length; i += 1)
-                {
-                    edges[i].Tick();
-                }
+                edges[i].Tick();
             }
+            for (int i = 0; i < beams.Length; i += 1)
             {
-
-                int i;
-                for (i = 0; i < beams.Length; i += 1)
-                {
-                    beams[i].Tick();
-                }
+                beams[i].Tick();
             }
             centerParticle.Tick();
             world.Collide(centerParticle);
+            for (int i = 0; i < particles.Length; i += 1)
             {
-                int i;
-                for (i = 0; i < particles.Length; i += 1)
+                particles[i].Tick();
+
+                world.Collide(particles[i]);
+                if (particles[i].Landing)
                 {
-                    particles[i].Tick();
-
-
-                    world.Collide(particles[i]);
-                    if (particles[i].Landing)
-                    {
-                        landing = true;
-                    }
-                    {
-                        // Drawn points are cached after collision so Draw uses corrected
-                        // positions.
-                        points[i] = (PointF)particles[i].Point;
-                    }
+                    landing = true;
                 }
+                // Drawn points are cached after collision so Draw uses corrected positions.
+                points[i] = particles[i].Point;
             }
             UpdateMatrix();
             face.Tick();
@@ -386,8 +367,7 @@ namespace Moss
 
         public void AddAccelaration(Dot power)
         {
-            var amount = particles.Length;
-            for (int i = 0; i < amount; i += 1)
+            for (int i = 0; i < particles.Length; i += 1)
             {
                 particles[i].Accelaration.Add(power);
             }
@@ -412,9 +392,7 @@ namespace Moss
         {
             using (var gp = new GraphicsPath(FillMode.Winding))
             {
-                {
-                    gp.AddClosedCurve(points, tension);
-                }
+                gp.AddClosedCurve(points, tension);
                 g.FillPath(Brushes.Pink, gp);
                 g.DrawPath(Pens.DarkOrange, gp);
             }

@@ -28,8 +28,8 @@ namespace Moss
 		int fissionCharge;
 		bool fusioning;
 
-		System.Drawing.Font font = new Font("Arial", 10, GraphicsUnit.Pixel);
-		System.Drawing.Font amountFont = new Font("Impact", 24, GraphicsUnit.Pixel);
+		Font font = new Font("Arial", 10, GraphicsUnit.Pixel);
+		Font amountFont = new Font("Impact", 24, GraphicsUnit.Pixel);
 
 		public World()
 		{
