@@ -1,6 +1,6 @@
 namespace Moss
 {
-    using System.Drawing;
+    using System.Drawing.Drawing2D;
 
     public class Camera
     {
@@ -13,7 +13,7 @@ namespace Moss
         public float Rotation;
         private float goalZoom = 1;
         private float zoom = 1;
-        public System.Drawing.Drawing2D.Matrix Matrix = new System.Drawing.Drawing2D.Matrix();
+        public Matrix Matrix = new Matrix();
 
         public Camera(World world)
         {

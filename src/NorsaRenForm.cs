@@ -1,7 +1,6 @@
 namespace Moss
 {
 	using System;
-	using System.Resources;
 	using System.Windows.Forms;
 	using System.Drawing;
 
